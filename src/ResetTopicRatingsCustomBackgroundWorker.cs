@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using B3.CoreKit;
+
+namespace Client.Service.FeedbackExplorer
+{
+    /// <summary>
+    /// Resets ratings for whole topics, named by path, under one key.
+    /// </summary>
+    public class ResetTopicRatingsCustomBackgroundWorker : FeedbackCustomBackgroundWorker
+    {
+        string mLiveHelpKey;
+        List<string> mTopicPaths;
+
+        public ResetTopicRatingsCustomBackgroundWorker(ExecContext exe, IUrl url, string liveHelpKey, List<string> topicPaths)
+            : base(exe, url)
+        {
+            mLiveHelpKey = liveHelpKey;
+            mTopicPaths = topicPaths;
+        }
+
+        protected override void OnDoWork2(DoWorkEventArgs e)
+        {
+            base.OnDoWork2(e);
+
+            ServiceClient service = new ServiceClient(Url.ToString());
+            // The list must not be null. An empty list is still sent as an empty array.
+            service.ResetTopicRatings(mLiveHelpKey, mTopicPaths.ToArray());
+        }
+    }
+}
