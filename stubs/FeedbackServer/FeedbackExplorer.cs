@@ -84,7 +84,7 @@ namespace FeedbackServer
 
 			foreach (XmlElement e in records.ToList())
 			{
-				list.AppendChild(e.CloneNode(true));
+				list.AppendChild(mStore.ImportNode(e, true));
 			}
 			return list;
 		}
