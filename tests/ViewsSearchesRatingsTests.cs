@@ -183,6 +183,9 @@ namespace Feedback.Tests
 			XmlDocument left = client.GetTopicRatings(b);
 			Assert.Equal(1, left.DocumentElement.ChildNodes.Count);
 			Assert.Equal("4", Attr(left, "//Rating/@Rating"));
+
+			// Any other server fault is reported with the server's own message.
+			Assert.Equal("Nothing has the ID " + id + ".", Run(new DeleteTopicRatingsCustomBackgroundWorker(mContext, url, key, new List<int> { id })).Message);
 		}
 	}
 }
