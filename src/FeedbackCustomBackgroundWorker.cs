@@ -63,6 +63,9 @@ namespace Client.Service.FeedbackExplorer
                         throw new Exception(message);
                     }
 				}
+
+                // Any other fault passes through unchanged.
+                throw;
 			}
 		}
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text;
 using System.Xml;
 using B3.CoreKit;
 using Client.Service.FeedbackExplorer;
@@ -186,6 +188,23 @@ namespace Feedback.Tests
 
 			// Any other server fault is reported with the server's own message.
 			Assert.Equal("Nothing has the ID " + id + ".", Run(new DeleteTopicRatingsCustomBackgroundWorker(mContext, url, key, new List<int> { id })).Message);
+
+			// A server fault without a detail is reported too, not taken for success.
+			HttpListener listener = new HttpListener();
+			string bare = "http://127.0.0.1:" + Servers.FreePort() + "/";
+			listener.Prefixes.Add(bare);
+			listener.Start();
+			listener.BeginGetContext(r =>
+			{
+				HttpListenerResponse response = listener.EndGetContext(r).Response;
+				byte[] fault = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><s:Fault><faultcode>s:Server</faultcode><faultstring>Busy</faultstring></s:Fault></s:Body></s:Envelope>");
+				response.StatusCode = 500;
+				response.ContentType = "text/xml; charset=utf-8";
+				response.OutputStream.Write(fault, 0, fault.Length);
+				response.Close();
+			}, null);
+			Assert.Equal("Busy", Run(new DeleteTopicRatingsCustomBackgroundWorker(mContext, new Url(bare), key, new List<int> { id }))?.Message);
+			listener.Close();
 		}
 	}
 }
