@@ -41,8 +41,8 @@ namespace Client.Service.FeedbackExplorer
 		}
 
 		/// <summary>
-		/// An explicitly set root takes precedence; otherwise the document element is used, and
-		/// null is returned while no document is loaded.
+		/// An explicitly set root takes precedence until another document is loaded; otherwise the
+		/// document element is used, and null is returned while no document is loaded.
 		/// </summary>
 		public XmlNode Root
 		{
@@ -86,10 +86,14 @@ namespace Client.Service.FeedbackExplorer
 				return;
 			}
 
-			// The source URL is taken from the document's base URI, so a document built in memory
-			// gets a URL from whatever BaseURI it carries.
-			mSourceUrl = new Url(doc.BaseURI);
+			// The source URL is taken from the document's base URI; a document built in memory has
+			// none and keeps the current URL.
+			if (doc.BaseURI.Length > 0)
+			{
+				mSourceUrl = new Url(doc.BaseURI);
+			}
 			mDocument = doc;
+			mRoot = null;
 
 			// Clear runs before Cache so a subclass drops values from the previous document before
 			// reading the new one.
@@ -102,9 +106,11 @@ namespace Client.Service.FeedbackExplorer
 			XmlDocument doc = new XmlDocument();
 
 			// Seeding with a shallow copy of the current root means a null xml still yields a
-			// document holding just the root element and its attributes. This needs Root to be
-			// non-null.
-			doc.InnerXml = Root.CloneNode(false).OuterXml;
+			// document holding just the root element and its attributes, where there is a root.
+			if (Root != null)
+			{
+				doc.InnerXml = Root.CloneNode(false).OuterXml;
+			}
 
 			if (xml != null)
 			{

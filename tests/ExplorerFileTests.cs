@@ -47,6 +47,13 @@ namespace Feedback.Tests
 			saved.ReplaceRootContent(new Url(path));
 			Assert.Equal(4, saved.ServerVersion);
 			Assert.Equal("k", saved.TryGetProperty(new PropertyPath("attribute", "Server", "Key"), null));
+
+			// Loading XML drops the replaced root and keeps the file's location.
+			saved.LoadXml("<FeedbackExplorer ServerVersion=\"3\"/>");
+			Assert.Equal(3, saved.ServerVersion);
+			saved.Save();
+			Assert.True(file.TryLoad(new Url(path)));
+			Assert.Equal(3, file.ServerVersion);
 			File.Delete(path);
 
 			Assert.False(saved.TryLoad(new Url(path)));
