@@ -43,11 +43,11 @@ namespace Client.Service.FeedbackExplorer
                 mRating = XmlNodeWrapper.GetAttributeDouble(Document.DocumentElement, "AverageRating", -1);
                 mRatingCount = XmlNodeWrapper.GetAttributeInt(Document.DocumentElement, "RatingCount", -1);
 			}
-			catch
+			catch (System.Exception ex)
 			{
 				// Every failure here, including network errors, is reported with the same key
-				// message.
-				throw new System.Exception(S.Get(4, "The Feedback key is invalid or has expired."));
+				// message, with its cause inside.
+				throw new System.Exception(S.Get(4, "The Feedback key is invalid or has expired."), ex);
 			}
         }
     }

@@ -35,10 +35,10 @@ namespace Client.Service.FeedbackExplorer
 				ServiceClient service = new ServiceClient(mWork.ToString());
 				service.SubmitRating(mTopicID, mRating, mComment);
 			}
-			catch
+			catch (System.Exception ex)
 			{
-				// Every failure here is reported as the key message, whatever its cause.
-				throw new System.Exception(S.Get(4, "The Feedback key is invalid or has expired."));
+				// Every failure here is reported as the key message, with its cause inside.
+				throw new System.Exception(S.Get(4, "The Feedback key is invalid or has expired."), ex);
 			}
 		}
     }
