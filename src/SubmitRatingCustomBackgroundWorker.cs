@@ -9,16 +9,16 @@ namespace Client.Service.FeedbackExplorer
     /// </summary>
     public class SubmitRatingCustomBackgroundWorker : B3.AppKit.CustomBackgroundWorker
     {
-        IUrl mWork;
+        IUrl mUrl;
 
         int mRating;
         string mTopicID;
         string mComment;
 
-        public SubmitRatingCustomBackgroundWorker(ExecContext exe, IUrl work, string topicID, int rating, string comment)
+        public SubmitRatingCustomBackgroundWorker(ExecContext exe, IUrl url, string topicID, int rating, string comment)
 			: base(exe)
         {
-            mWork = work;
+            mUrl = url;
 
             mTopicID = topicID;
             mRating = rating;
@@ -32,7 +32,7 @@ namespace Client.Service.FeedbackExplorer
         {
 			try
 			{
-				ServiceClient service = new ServiceClient(mWork.ToString());
+				ServiceClient service = new ServiceClient(mUrl.ToString());
 				service.SubmitRating(mTopicID, mRating, mComment);
 			}
 			catch (System.Exception ex)
