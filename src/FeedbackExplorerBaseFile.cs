@@ -204,8 +204,6 @@ namespace Client.Service.FeedbackExplorer
 
 		public virtual object GetDefaultValue(PropertyPath path, object defValue)
 		{
-			XmlNode root = Root;
-
 			// The first path segment picks the kind of property; "pattribute" is accepted by
 			// SetProperty but gets no default here.
 			string t = path.TryGetAt(0);
