@@ -10,7 +10,7 @@ using Xunit;
 namespace Feedback.Tests
 {
 	/// <summary>
-	/// Jobs 11 to 19: comments, browser and operating system statistics, users.
+	/// Comments, browser and operating system statistics, users.
 	/// </summary>
 	public class CommentsStatisticsUsersTests: JobTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 namespace Feedback.Tests
 {
 	/// <summary>
-	/// Job 26: the explorer file.
+	/// Properties of the explorer file, its loading and saving.
 	/// </summary>
 	public class ExplorerFileTests
 	{

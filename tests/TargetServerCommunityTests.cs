@@ -8,7 +8,7 @@ using Xunit;
 namespace Feedback.Tests
 {
 	/// <summary>
-	/// Jobs 20 to 25: target, synonyms, clear data, server administration, communities.
+	/// Target, synonyms, clear data, server administration, communities.
 	/// </summary>
 	public class TargetServerCommunityTests: JobTests
 	{

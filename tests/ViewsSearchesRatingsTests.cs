@@ -10,7 +10,7 @@ using Xunit;
 namespace Feedback.Tests
 {
 	/// <summary>
-	/// Jobs 1 to 10: topic views, context-sensitive help calls, searches and ratings.
+	/// Topic views, context-sensitive help calls, searches and ratings.
 	/// </summary>
 	public class ViewsSearchesRatingsTests: JobTests
 	{
